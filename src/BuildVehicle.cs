@@ -124,9 +124,9 @@ public class BuildVehicle : MonoBehaviour
 
             if (createNameBlock != string.Empty && Input.GetMouseButton(0))
             {
-                // Dragging starts a part only above a band at the bottom of the screen. The band
-                // is measured against the screen width, not its height.
-                if (Input.mousePosition.y > Screen.width * 0.1f)
+                // Dragging starts a part only above a band at the bottom 10% of the screen's
+                // height.
+                if (Input.mousePosition.y > Screen.height * 0.1f)
                 {
                     maxBlockNumber = PlayerPrefs.GetInt("spaceBlock");
 

@@ -34,10 +34,10 @@ public class ButtonBlock : MonoBehaviour, IPointerDownHandler
     public void CheckNumberBlock() {
         // Reads the stored count for this block; a missing key reads as 0.
         numberBlock = PlayerPrefs.GetInt(nameBlock);
-        // A negative stored count is reset to 0 in prefs, but this call still shows the negative
-        // value read above.
+        // A negative stored count is reset to 0 in prefs, and 0 is shown.
         if (numberBlock < 0)
         {
+            numberBlock = 0;
             PlayerPrefs.SetInt(nameBlock, 0);
         }
         transform.GetChild(1).GetComponent<Text>().text = numberBlock.ToString();

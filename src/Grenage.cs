@@ -65,19 +65,18 @@ public class Grenage : MonoBehaviour
                 if (col.gameObject.layer == 9)
                 {
                     float dist = Vector3.Distance(transform.position, col.transform.position);
-                    // Damage falls off with distance and the reduction accumulates on the shared
-                    // field, so each layer 9 collider lowers damage for the ones that follow. For
-                    // example, 10 with hits at 3 and 4 units deals 7 and then 3.
-                    damageGrenage -= (int)dist;
+                    // Damage falls off with distance: each part takes the grenade's damage less its
+                    // own distance, so 10 with hits at 3 and 4 units deals 7 and 6.
+                    int damage = damageGrenage - (int)dist;
                     if (col.GetComponent<ConnectionPoint>())
                     {
-                        if (damageGrenage > 0)
+                        if (damage > 0)
                         {
                             UIelement.DamageData tempData;
-                            tempData.damage = damageGrenage;
+                            tempData.damage = damage;
                             tempData.damageAI = AI;
                             col.transform.SendMessage("ApplyDamage", tempData);
-                            gunVehicle.PopUpText(damageGrenage, col.transform.position);
+                            gunVehicle.PopUpText(damage, col.transform.position);
                         }                      
                     }
                     else
@@ -85,13 +84,13 @@ public class Grenage : MonoBehaviour
                         // Colliders without ConnectionPoint route damage to their parent block.
                         if (col.transform.parent.GetComponent<ConnectionPoint>())
                         {
-                            if (damageGrenage > 0)
+                            if (damage > 0)
                             {
                                 UIelement.DamageData tempData;
-                                tempData.damage = damageGrenage;
+                                tempData.damage = damage;
                                 tempData.damageAI = AI;
                                 col.transform.parent.SendMessage("ApplyDamage", tempData);
-                                gunVehicle.PopUpText(damageGrenage, col.transform.position);
+                                gunVehicle.PopUpText(damage, col.transform.position);
                             }
                         }
                     }                  

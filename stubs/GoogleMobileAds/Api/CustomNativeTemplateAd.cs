@@ -1,0 +1,7 @@
+// Stand-in for the ads plug-in.
+namespace GoogleMobileAds.Api
+{
+    public class CustomNativeTemplateAd
+    {
+    }
+}
