@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from a fresh scene built as the example builds it, with no preferences, and drives it with the example's commands.
+public abstract class GameTest : IDisposable
+{
+    readonly TextWriter console = Console.Out;
+    readonly StringWriter output = new StringWriter();
+
+    protected GameTest()
+    {
+        PlayerPrefs.DeleteAll();
+        Application.platform = RuntimePlatform.LinuxPlayer;
+        Input.SetMouseButton(false);
+        Input.SetTouches();
+        foreach (string axis in new[] { "Vertical", "Horizontal", "Mouse ScrollWheel" }) Input.SetAxis(axis, 0);
+        Input.SetKey(KeyCode.LeftControl, false);
+        Scenes.Register();
+        Console.SetOut(output);
+        Load("garage");
+    }
+
+    public void Dispose() => Console.SetOut(console);
+
+    protected static void Load(string scene)
+    {
+        SceneManager.LoadScene(scene);
+        EngineLoop.Frame();
+    }
+
+    // Runs the commands and returns what they printed.
+    protected string Run(params string[] commands)
+    {
+        output.GetStringBuilder().Clear();
+        foreach (string command in commands) Commands.Execute(command);
+        return output.ToString();
+    }
+
+    protected static GameObject Find(string name) =>
+        Object.FindObjectsOfType<Transform>(true).Where(t => t.name == name).OrderBy(t => !t.gameObject.activeInHierarchy).First().gameObject;
+    protected static T Get<T>(string name) => Find(name).GetComponent<T>();
+    protected static string Text(string name) => Get<Text>(name).text;
+}
