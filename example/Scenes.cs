@@ -247,8 +247,8 @@ public static class Scenes
         player.meshCombiner = combiner.AddComponent<MeshCombiner>();
         player.meshCombiner.vehicleControll = player;
 
-        Computer(1, new Vector3(0, 1, 20), derby, mirror);
-        Computer(2, new Vector3(6, 1, 25), derby, mirror);
+        Computer(1, new Vector3(0, 1, 60), derby, mirror);
+        Computer(2, new Vector3(6, 1, 70), derby, mirror);
         Activate();
     }
 
