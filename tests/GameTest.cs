@@ -34,14 +34,16 @@ public abstract class GameTest : IDisposable
     {
         SceneManager.LoadScene(scene);
         EngineLoop.Frame();
+        Commands.Show();
     }
 
-    // Runs the commands and returns what they printed.
+    // Runs the commands and returns all that was printed since the last call.
     protected string Run(params string[] commands)
     {
-        output.GetStringBuilder().Clear();
         foreach (string command in commands) Commands.Execute(command);
-        return output.ToString();
+        string printed = output.ToString();
+        output.GetStringBuilder().Clear();
+        return printed;
     }
 
     protected static GameObject Find(string name) =>
