@@ -9,8 +9,10 @@ using Object = UnityEngine.Object;
 
 public static class Program
 {
-    public static void Main()
+    // An optional argument names the platform (Android, IPhonePlayer); a desktop player otherwise.
+    public static void Main(string[] args)
     {
+        if (args.Length > 0) Application.platform = Enum.Parse<RuntimePlatform>(args[0]);
         Scenes.Register();
         SceneManager.LoadScene("garage");
         EngineLoop.Frame();
@@ -71,6 +73,16 @@ public static class Commands
             case "key":
                 Input.SetKey(Enum.Parse<KeyCode>(w[1]), w[2] == "1");
                 break;
+            case "touch":
+                string[] n = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                Touch[] touches = new Touch[(n.Length - 1) / 4];
+                for (int i = 0; i < touches.Length; i++)
+                    touches[i] = new Touch { position = new Vector2(F(n[4 * i + 1]), F(n[4 * i + 2])), deltaPosition = new Vector2(F(n[4 * i + 3]), F(n[4 * i + 4])) };
+                Input.SetTouches(touches);
+                EngineLoop.Frame();
+                Input.SetTouches();
+                Show();
+                return;
             case "wait":
                 EngineLoop.Run(F(w[1]));
                 Show();
