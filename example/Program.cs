@@ -15,6 +15,8 @@ public static class Program
         if (args.Length > 0) Application.platform = Enum.Parse<RuntimePlatform>(args[0]);
         Scenes.Register();
         SceneManager.LoadScene("garage");
+        // The scene is built at the end of the first frame; its scripts start in the second.
+        EngineLoop.Frame();
         EngineLoop.Frame();
         Commands.Show();
         string line;
