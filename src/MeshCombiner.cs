@@ -16,7 +16,7 @@ public class MeshCombiner : MonoBehaviour
         List<Transform> parts = vehicleControll.listBlock;
         for (int i = 0; i < parts.Count; i++)
         {
-            if (parts[i] == null)
+            if (parts[i] == null || parts[i].parent != vehicleControll.transform)
                 continue;
             Vector3[] v = parts[i].GetComponent<MeshFilter>().sharedMesh.vertices;
             for (int k = 0; k < v.Length; k++)
