@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
     public struct RaycastHit
     {
@@ -56,7 +56,7 @@ namespace UnityEngine
         static Vector3 Change(Vector3 f, ForceMode mode, float mass) =>
             mode == ForceMode.Force ? f / mass * Time.fixedDeltaTime :
             mode == ForceMode.Acceleration ? f * Time.fixedDeltaTime :
-            mode == ForceMode.Impulse ? f / mass : f;
+            f / mass;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {

@@ -21,7 +21,7 @@ namespace UnityEngine
         public Vector2 deltaPosition { get; set; }
     }
 
-    public enum KeyCode { None = 0, Space = 32, Escape = 27, LeftShift = 304, LeftControl = 306 }
+    public enum KeyCode { None = 0, LeftControl = 306 }
 
     public static class Input
     {
@@ -62,7 +62,7 @@ namespace UnityEngine
         public static int height => 720;
     }
 
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -82,7 +82,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => prefs[key] = value;
         public static void SetString(string key, string value) => prefs[key] = value;
         public static bool HasKey(string key) => prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => prefs.Remove(key);
         public static void DeleteAll() => prefs.Clear();
     }
 
