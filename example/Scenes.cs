@@ -263,7 +263,7 @@ public static class Scenes
     {
         VehicleControll vc = Vehicle("AI" + n, "AI" + n + "CoM", pos, 180);
         vc.VehicleAI = true;
-        vc.nameAI = "AI1";
+        vc.nameAI = "AI" + n;
         vc.minDistanceAttack = 0;
         vc.shootingAtAI = derby;
         vc.copyVehiclePlayer = mirror;
