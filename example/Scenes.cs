@@ -9,7 +9,6 @@ using Object = UnityEngine.Object;
 public static class Scenes
 {
     static bool registered;
-    static readonly List<GameObject> roots = new List<GameObject>();
 
     static readonly (string name, TypeBlock.BlockType type)[] parts =
     {
@@ -29,19 +28,10 @@ public static class Scenes
         SceneManager.AddBuilder("mirror", () => Match(false, true));
     }
 
-    // Roots start inactive so that every field is set before the first Awake; Activate turns them on.
+    // A top-level object; the scene's scripts wake once the builder is done, as after a Unity scene load.
     static GameObject Root(string name, bool ui = false)
     {
-        GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-        go.SetActive(false);
-        roots.Add(go);
-        return go;
-    }
-
-    static void Activate()
-    {
-        foreach (GameObject go in roots) go.SetActive(true);
-        roots.Clear();
+        return ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
     }
 
     static GameObject Obj(string name, GameObject parent)
@@ -211,7 +201,6 @@ public static class Scenes
         gdpr.ButtonBack = UI("ButtonBack", privacy);
 
         Root("FPS").AddComponent<FPSDisplay>().textFPS = Txt("textFPS", canvas);
-        Activate();
     }
 
     static void Match(bool derby, bool mirror)
@@ -249,7 +238,6 @@ public static class Scenes
 
         Computer(1, new Vector3(0, 1, 60), derby, mirror);
         Computer(2, new Vector3(6, 1, 70), derby, mirror);
-        Activate();
     }
 
     static ButtonInput Button(string name, GameObject canvas)
