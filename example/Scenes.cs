@@ -94,7 +94,10 @@ public static class Scenes
         GameObject go = Root(name);
         go.transform.position = pos;
         go.transform.rotation = Quaternion.Euler(0, yaw, 0);
-        go.AddComponent<Rigidbody>().isKinematic = true;
+        Rigidbody body = go.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        body.drag = 2;
+        body.angularDrag = 2;
         AudioSource engine = go.AddComponent<AudioSource>();
         engine.clip = Clip("engine");
         VehicleControll vc = go.AddComponent<VehicleControll>();
@@ -252,7 +255,7 @@ public static class Scenes
         vc.VehicleAI = true;
         vc.nameAI = "AI" + n;
         vc.minDistanceAttack = 0;
-        vc.shootingAtAI = derby;
+        vc.shootingAtAI = !derby;
         vc.copyVehiclePlayer = mirror;
         vc.gameObject.AddComponent<AddPlayerAim>();
         vc.playerCanvas = UI("HPBar" + n, vc.gameObject, false);

@@ -74,7 +74,7 @@ public class MatchTests : GameTest
         Assert.Equal(160, V("AI1").Strength);
     }
 
-    [Fact] // driving by keyboard and by the touch buttons on a phone
+    [Fact] // driving, braking and steering by keyboard and by the touch buttons on a phone
     public void Drives()
     {
         Play();
@@ -82,9 +82,12 @@ public class MatchTests : GameTest
         var p = V("Player");
         var t = p.transform;
         var b = p.GetComponent<Rigidbody>();
-        Assert.Matches("textSpeed: [1-9][0-9]* km", Run("axis Vertical 1", "wait 0.5", "axis Vertical 0"));
+        Assert.Matches("textSpeed: [1-9][0-9]+ km", Run("axis Vertical 1", "wait 4"));
         Assert.True(b.velocity.z > 5 && t.position.z > 1);
-        Run("axis Horizontal 1", "wait 0.5", "axis Horizontal 0");
+        Run("axis Vertical -1");
+        Assert.Matches("textSpeed: [0-9] km", Run(Enumerable.Repeat("wait 0.1", 30).ToArray()));
+        Assert.True(b.velocity.z < -5);
+        Run("axis Vertical 0", "axis Horizontal 1", "wait 0.5", "axis Horizontal 0");
         Assert.InRange(t.eulerAngles.y, 20, 90);
         Park("Player", 0, 0, 0, false);
         Application.platform = RuntimePlatform.Android;
@@ -106,7 +109,7 @@ public class MatchTests : GameTest
         var p = V("Player");
         var b = p.GetComponent<Rigidbody>();
         Run("key LeftControl 1", "wait 1", "key LeftControl 0");
-        Assert.True((b.velocity - p.listBlock.Last().right * 20).magnitude < 1, b.velocity.ToString());
+        Assert.True((b.velocity - p.listBlock.Last().right * 8.4f).magnitude < 0.2, b.velocity.ToString());
         Application.platform = RuntimePlatform.Android;
         Run("down ButtonNitro");
         Assert.True(p.rocketBooster && p.vertInput == 1);
@@ -158,6 +161,19 @@ public class MatchTests : GameTest
         Run("wait 0.02");
         Vector3 s = Camera.main.WorldToScreenPoint(a.transform.position);
         Assert.True(((Vector2)aim.position - (Vector2)s).magnitude < 1);
+    }
+
+    [Fact] // the match choice: in a derby a computer vehicle shoots the other one too, on the map only the player
+    public void DerbyComputersFightEachOther()
+    {
+        foreach (string scene in new[] { "map", "derby" })
+        {
+            Play(scene, "Block");
+            var b = Park("AI2", 0, 80);
+            int hp = b.listBlock.Sum(HP);
+            Run("wait 2");
+            Assert.Equal(scene == "derby", b.listBlock.Sum(HP) < hp);
+        }
     }
 
     [Fact] // the aiming cone: only a target ahead within range is taken, and one behind is dropped
@@ -215,7 +231,7 @@ public class MatchTests : GameTest
         Assert.False(a);
     }
 
-    [Fact] // the computer's driving home and at its target, its HP bar and respawn
+    [Fact] // the computer's driving home and at its target (turning back once past it), its HP bar and respawn
     public void ComputerDrivesAndRespawns()
     {
         Play("map", "Block");
@@ -230,6 +246,9 @@ public class MatchTests : GameTest
         f = Facing(t, Vector3.up);
         Run("wait 0.3");
         Assert.True(a.vertInput == 1 && Facing(t, Vector3.up) > f + 0.02f);
+        Park("AI1", 3, -20, 180, false).GetComponent<Rigidbody>().velocity = new Vector3(0, 0, -20);
+        Run("wait 4");
+        Assert.True(Facing(t, Vector3.up) > 0.9f && t.position.z > -25);
         Park("AI1", 0, 170, 180);
         Assert.Contains("HPBar1 hidden", Run("wait 0.1"));
         Park("AI1", 0, 50, 180);
@@ -266,7 +285,7 @@ public class MatchTests : GameTest
     {
         Play();
         var b = V("Player").GetComponent<Rigidbody>();
-        b.velocity = Vector3.up;
+        b.velocity = Vector3.up * 7;
         Assert.DoesNotContain("PanelFly", Run("wait 2.9"));
         string o = Run("wait 0.2");
         Assert.Contains("PanelFly shown", o);

@@ -1,4 +1,4 @@
-// Stand-in for Unity: box colliders, rays and overlaps, and plain rigid-body motion (no gravity, no collision response).
+// Stand-in for Unity: box colliders, rays and overlaps, and plain rigid-body motion slowed by drag (no gravity, no collision response).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,7 +45,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public float mass = 1;
+        public float mass = 1, drag, angularDrag;
         public bool isKinematic;
         public Vector3 velocity, angularVelocity, centerOfMass;
         public Vector3 position { get => transform.position; set => transform.position = value; }
@@ -81,6 +81,8 @@ namespace UnityEngine
         internal void Step(float dt)
         {
             if (!free) return;
+            velocity *= Math.Max(0, 1 - drag * dt);
+            angularVelocity *= Math.Max(0, 1 - angularDrag * dt);
             transform.position += velocity * dt;
             if (angularVelocity.sqrMagnitude > 0)
                 transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt / Mathf.Deg2Rad, angularVelocity) * transform.rotation;
