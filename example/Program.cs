@@ -115,7 +115,7 @@ public static class Commands
     }
 
     // By name among all scene objects, inactive ones too; an active one wins.
-    static GameObject Find(string name)
+    public static GameObject Find(string name)
     {
         GameObject found = null;
         foreach (Transform t in Object.FindObjectsOfType<Transform>(true))

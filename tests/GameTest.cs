@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -46,8 +44,7 @@ public abstract class GameTest : IDisposable
         return printed;
     }
 
-    protected static GameObject Find(string name) =>
-        Object.FindObjectsOfType<Transform>(true).Where(t => t.name == name).OrderBy(t => !t.gameObject.activeInHierarchy).First().gameObject;
+    protected static GameObject Find(string name) => Commands.Find(name);
     protected static T Get<T>(string name) => Find(name).GetComponent<T>();
     protected static string Text(string name) => Get<Text>(name).text;
 }
