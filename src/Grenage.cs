@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class Grenage : MonoBehaviour
 {
@@ -51,12 +52,14 @@ public class Grenage : MonoBehaviour
         if (hitcolliders.Length > 0)
         {
             float newForceAnfl = 0;
+            HashSet<Rigidbody> pushedBodies = new HashSet<Rigidbody>();
 
             foreach (Collider col in hitcolliders)
             {
-                if (col.attachedRigidbody != null)
+                if (col.attachedRigidbody != null && pushedBodies.Add(col.transform.root.GetComponent<Rigidbody>()))
                 {
-                    // The force goes to the root's Rigidbody, scaled to a quarter of its mass so
+                    // The force goes once to the root's Rigidbody, however many of its colliders are
+                    // in range, scaled to a quarter of its mass so
                     // heavy vehicles get pushed as much as light ones.
                     Rigidbody RB = col.transform.root.GetComponent<Rigidbody>();
                     newForceAnfl = RB.mass / 4f;

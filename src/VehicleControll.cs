@@ -231,6 +231,7 @@ public class VehicleControll : MonoBehaviour {
                 if (listWheel[i] == null)
                 {
                     listWheel.RemoveAt(i);
+                    downPointWheel.RemoveAt(i);
                     return;
                 }
                 float x = myTransform.InverseTransformPoint(listWheel[i].transform.position).x;
@@ -454,7 +455,8 @@ public class VehicleControll : MonoBehaviour {
                 if (wheel.powerWheel > 0)
                     listWheel.Add(wheel.colliderWheel.GetComponent<Rigidbody>());
                 torqueForce += wheel.powerWheel;
-                downPointWheel.Add(wheel.colliderWheel.GetComponent<MeshRenderer>().bounds.size.x);
+                if (wheel.powerWheel > 0)
+                    downPointWheel.Add(wheel.colliderWheel.GetComponent<MeshRenderer>().bounds.size.x);
             }
 
             // Если пушка
@@ -519,7 +521,8 @@ public class VehicleControll : MonoBehaviour {
 
         for (int i = 0; i < listBlock.Count; i++) {
             if (listBlock[i] == null) {
-                listBlock.RemoveAt(i);
+                listBlock.RemoveAt(i--);
+                continue;
             } else {
                 //Проверка массы
                 ConnectionPoint cP = listBlock[i].GetComponent<ConnectionPoint>();
@@ -559,7 +562,8 @@ public class VehicleControll : MonoBehaviour {
             //Поиск всех блоков
             for (int i = 1; i < listBlock.Count; i++) {
                 if (listBlock[i] == null) {
-                    listBlock.RemoveAt(i);
+                    listBlock.RemoveAt(i--);
+                    saveArr.totalBlock--;
                 } else {
                     saveArr.nameBlock.Add(listBlock[i].name);
                     saveArr.posX.Add((float)System.Math.Round(listBlock[i].localPosition.x, 2));
@@ -672,7 +676,7 @@ public class VehicleControll : MonoBehaviour {
                 if (listBlock[i] != null)
                     center += listBlock[i].GetComponent<MeshRenderer>().bounds.center;
             }
-            posCoM = center / listBlock.Count;
+            posCoM = center / listBlock.FindAll(Transform => Transform != null).Count;
             posCoM = new Vector3(posCoM.x, 0, posCoM.z);
         }
     }

@@ -60,11 +60,15 @@ public class VirtualJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, I
         }
 
         // Rotation drags stay blocked from the moment a second finger touches until every counted
-        // pointer has lifted.
+        // pointer has lifted, or a press comes with fewer than two fingers on the screen.
         touchNumber = Input.touchCount;
         if (touchNumber >= 2)
         {
             blockRot = true;
+        }
+        else
+        {
+            blockRot = false;
         }
     }
 
@@ -80,8 +84,8 @@ public class VirtualJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, I
                 pos.x = pos.x / RadiusMovePoint;
                 pos.y = pos.y / RadiusMovePoint;
                 // Example: local x 150 in a 200-wide ring gives 0.75, then 0.75 * 2 - 1 = 0.5.
-                float x = (RadiusMovePoint == 1) ? pos.x * 2 + 1 : pos.x * 2 - 1;
-                float y = (RadiusMovePoint == 1) ? pos.y * 2 + 1 : pos.y * 2 - 1;
+                float x = (ImageRadiusMovePoint.rectTransform.pivot.x == 1) ? pos.x * 2 + 1 : pos.x * 2 - 1;
+                float y = (ImageRadiusMovePoint.rectTransform.pivot.y == 1) ? pos.y * 2 + 1 : pos.y * 2 - 1;
                 InputDirection = new Vector3(x, 0, y);
                 // Clamped to unit length so diagonal drags never exceed straight ones.
                 InputDirection = (InputDirection.magnitude > 1) ? InputDirection.normalized : InputDirection;

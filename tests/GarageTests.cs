@@ -234,6 +234,12 @@ public class GarageTests : GameTest
         Assert.True(first != null);
         Run("up", "call Garage SaveLoadClearVehicle 0", "wait 0.5");
         Assert.True(first == null && Vc.listBlock.Count == 3);
+        // A destroyed part still listed is left out of the save, and the rest load back.
+        Object.Destroy(Vc.listBlock[1].gameObject);
+        Run("wait 0.02");
+        Vc.SaveVehicle();
+        Run("call Garage SaveLoadClearVehicle 0", "wait 0.5");
+        Assert.Equal(2, Vc.listBlock.Count);
     }
 
     // Job 10: buying and switching garage slots.

@@ -143,6 +143,12 @@ public class MatchTests : GameTest
         Input.SetTouches(T(500, 50), T(700, -50));
         Run("wait 1.5");
         Assert.InRange(cam.localPosition.z, -10, -9.99f);
+        // A press while another finger is down turns nothing; the next one-finger press turns again.
+        Run("down RotationJoystick", "mouse 640 300", "up");
+        Input.SetTouches(T(500, 0));
+        float turned = yaw.localEulerAngles.y;
+        Run("mouse 600 300", "down RotationJoystick", "mouse 640 300", "up");
+        Assert.InRange(yaw.localEulerAngles.y, turned + 1, turned + 30);
     }
 
     [Fact] // targeting with the aim mark and shooting
@@ -209,6 +215,12 @@ public class MatchTests : GameTest
         Hit(blk, 50);
         Assert.Equal(-40, HP(blk));
         var p = V("Player");
+        // A part that goes while the mass is rechecked is left out, and the rest still count.
+        Hit(p.listBlock[2], 1000);
+        Run("wait 0.2");
+        Object.Destroy(p.listBlock[^1].gameObject);
+        Run("wait 0.4");
+        Assert.Equal(p.listBlock.Sum(b => b.GetComponent<ConnectionPoint>().blockMass), p.GetComponent<Rigidbody>().mass);
         Hit(p.listBlock[1], 20);
         Hit(p.cPCabine, 1000, true);
         Assert.Contains("Reward: 110$", Run("wait 0.1"));
@@ -339,6 +351,12 @@ public class MatchTests : GameTest
         Assert.Equal(93, HP(blk));
         Assert.Equal(44, HP(gun));
         Assert.Equal(147, HP(a.cPCabine));
+        // The blast pushes a vehicle's body once, not once for each of its parts in range.
+        var body = Park("Player", 0, 0, 0, false).GetComponent<Rigidbody>();
+        g = ((GameObject)Object.Instantiate(Resources.Load("Grenade"), new Vector3(0, 0.5f, -4), Quaternion.identity)).GetComponent<Grenage>();
+        g.gunVehicle = gun.GetComponent<GunVehicle>();
+        Run("wait 0.02");
+        Assert.Equal((1 - Vector3.Distance(body.position, g.transform.position) / 15) / 4, body.velocity.magnitude, 3);
     }
 
     [Fact] // the reward and the return to the garage

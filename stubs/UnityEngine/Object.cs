@@ -231,12 +231,13 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta;
+        public Vector2 pivot;
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = value; }
     }
 
     public static class RectTransformUtility
     {
-        // The rectangle's pivot is its lower left corner.
+        // The point is taken from the rectangle's pivot, its position; pivot is (0, 0), the lower left corner, unless set.
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
             localPoint = screenPoint - (Vector2)rect.position;
