@@ -452,11 +452,11 @@ public class VehicleControll : MonoBehaviour {
             if (listBlock[i].GetComponent<WheelVehicle>()) {
                 WheelVehicle wheel = listBlock[i].GetComponent<WheelVehicle>();
                 wheel.WheelStart(myRigidbody);
-                if (wheel.powerWheel > 0)
+                if (wheel.powerWheel > 0) {
                     listWheel.Add(wheel.colliderWheel.GetComponent<Rigidbody>());
-                torqueForce += wheel.powerWheel;
-                if (wheel.powerWheel > 0)
                     downPointWheel.Add(wheel.colliderWheel.GetComponent<MeshRenderer>().bounds.size.x);
+                }
+                torqueForce += wheel.powerWheel;
             }
 
             // Если пушка
