@@ -206,15 +206,15 @@ public class ConnectionPoint : MonoBehaviour
     /// Shows every material in red for 3 seconds, then restores the materials saved in Start.
     /// </summary>
     public void ChangeMaterial() {
-        Material GlobeDis = Resources.Load("Materials/TranspRed", typeof(Material)) as Material;
+        Material transpRed = Resources.Load("Materials/TranspRed", typeof(Material)) as Material;
         for (int i = 0; i < meshRenderer.Length; i++)
         {
-            Material[] newMaterOut = meshRenderer[i].materials;
-            for (int m = 0; m < newMaterOut.Length; m++)
+            Material[] mats = meshRenderer[i].materials;
+            for (int m = 0; m < mats.Length; m++)
             {
-                newMaterOut[m] = GlobeDis;
+                mats[m] = transpRed;
             }
-            meshRenderer[i].materials = newMaterOut;
+            meshRenderer[i].materials = mats;
         }
 
         StartCoroutine(DefMaterial());

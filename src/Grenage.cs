@@ -51,7 +51,7 @@ public class Grenage : MonoBehaviour
         Collider[] hitcolliders = Physics.OverlapSphere(transform.position, radiusForce);
         if (hitcolliders.Length > 0)
         {
-            float newForceAnfl = 0;
+            float force = 0;
             HashSet<Rigidbody> pushedBodies = new HashSet<Rigidbody>();
 
             foreach (Collider col in hitcolliders)
@@ -62,8 +62,8 @@ public class Grenage : MonoBehaviour
                     // in range, scaled to a quarter of its mass so
                     // heavy vehicles get pushed as much as light ones.
                     Rigidbody RB = col.transform.root.GetComponent<Rigidbody>();
-                    newForceAnfl = RB.mass / 4f;
-                    RB.AddExplosionForce(newForceAnfl, transform.position, radiusForce, 1f * newForceAnfl, ForceMode.Impulse);
+                    force = RB.mass / 4f;
+                    RB.AddExplosionForce(force, transform.position, radiusForce, 1f * force, ForceMode.Impulse);
                 }
                 if (col.gameObject.layer == 9)
                 {

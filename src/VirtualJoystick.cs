@@ -12,7 +12,7 @@ public class VirtualJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, I
 
     public Vector3 InputDirection;
 
-    private Vector2 DirectionRatation;
+    private Vector2 PrevPositionTouch;
 
     private Vector2 PositionTouch;
 
@@ -56,7 +56,7 @@ public class VirtualJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, I
         }
         else
         {
-            DirectionRatation = ped.position;
+            PrevPositionTouch = ped.position;
         }
 
         // Rotation drags stay blocked from the moment a second finger touches until every counted
@@ -101,9 +101,9 @@ public class VirtualJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, I
                 PositionTouch = ped.position;
                 // This is the movement since the last drag event, with x scaled by 1/20 and y by
                 // 1/30. Example: 40 px to the right gives x = 2.
-                InputDirection = new Vector3((DirectionRatation.x - PositionTouch.x) / -20, 0,
-                    (DirectionRatation.y - PositionTouch.y) / -30);
-                DirectionRatation = PositionTouch;
+                InputDirection = new Vector3((PrevPositionTouch.x - PositionTouch.x) / -20, 0,
+                    (PrevPositionTouch.y - PositionTouch.y) / -30);
+                PrevPositionTouch = PositionTouch;
             }
         }
     }

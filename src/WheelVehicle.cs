@@ -20,11 +20,11 @@ public class WheelVehicle : MonoBehaviour
     {
         if (colliderWheel.activeSelf)
         {
-            Vector3 PosWr = colliderWheel.transform.localEulerAngles;
-            Vector3 Pos = meshWheel.transform.localEulerAngles;
-            meshWheel.transform.localEulerAngles = new Vector3(Pos.x, Pos.y, -PosWr.z);
-            Vector3 PosWrrr = colliderWheel.transform.localPosition;
-            meshWheel.transform.localPosition = new Vector3(startWheelPos.x, startWheelPos.y, PosWrrr.z);
+            Vector3 rotCollider = colliderWheel.transform.localEulerAngles;
+            Vector3 rotMesh = meshWheel.transform.localEulerAngles;
+            meshWheel.transform.localEulerAngles = new Vector3(rotMesh.x, rotMesh.y, -rotCollider.z);
+            Vector3 posCollider = colliderWheel.transform.localPosition;
+            meshWheel.transform.localPosition = new Vector3(startWheelPos.x, startWheelPos.y, posCollider.z);
         }
     }
 
