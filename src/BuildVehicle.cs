@@ -485,11 +485,11 @@ public class BuildVehicle : MonoBehaviour
     {
         float xSize = 0;
         HorizontalLayoutGroup layautGroup = rectTransform.GetComponent<HorizontalLayoutGroup>();
-        for (int i = 0; i < rectTransform.transform.childCount; i++)
+        for (int i = 0; i < rectTransform.childCount; i++)
         {
-            if (rectTransform.transform.GetChild(i).gameObject.activeSelf)
+            if (rectTransform.GetChild(i).gameObject.activeSelf)
             {
-                xSize += rectTransform.transform.GetChild(i).GetComponent<RectTransform>().sizeDelta.x + layautGroup.spacing;
+                xSize += rectTransform.GetChild(i).GetComponent<RectTransform>().sizeDelta.x + layautGroup.spacing;
             }
 
         }
@@ -511,8 +511,8 @@ public class BuildVehicle : MonoBehaviour
         nameBlockBuy = nameBlock;
         buttonBlock = scrB;
         // A panel that is already open stays open even for an owned part.
-        menuUI.PanelBuyBlock.SetActive(isBuyBlock <= 0 || menuUI.PanelBuyBlock.activeSelf ? true : false);
-        menuUI.ButtonSale.SetActive(isBuyBlock <= 0 ? false : true);
+        menuUI.PanelBuyBlock.SetActive(isBuyBlock <= 0 || menuUI.PanelBuyBlock.activeSelf);
+        menuUI.ButtonSale.SetActive(isBuyBlock > 0);
         menuUI.ButtonBuyBlok.SetActive(true);
         menuUI.PanelConfirmSale.SetActive(false);
 
@@ -542,7 +542,6 @@ public class BuildVehicle : MonoBehaviour
         {
             nameBlock = string.Empty;
         }
-        tr = null;
         createNameBlock = nameBlock;
     }
     //Вращение блока
@@ -573,7 +572,7 @@ public class BuildVehicle : MonoBehaviour
                 createBlock.GetComponent<Collider>().enabled = true;
             }
 
-            createBlock.transform.SetParent(vehicleControll.transform);
+            createBlock.SetParent(vehicleControll.transform);
             ChangeMaterial(null);
             createBlock = null;
             PanelRotationBlock.SetActive(false);

@@ -33,13 +33,13 @@ public class CameraOrbit : MonoBehaviour
         // step.
         currentDistance = maxDistance / 2;
 
-        camPivot[0] = myTransform.GetChild(0).transform;
-        camPivot[1] = myTransform.GetChild(0).GetChild(0).transform;
+        camPivot[0] = myTransform.GetChild(0);
+        camPivot[1] = myTransform.GetChild(0).GetChild(0);
         cam = Camera.main.transform;
 
-        if (cam.transform.root.GetComponent<UIelement>())
+        if (cam.root.GetComponent<UIelement>())
         {
-            inputGas = cam.transform.root.GetComponent<UIelement>().buttonGas;
+            inputGas = cam.root.GetComponent<UIelement>().buttonGas;
         }
     }
 

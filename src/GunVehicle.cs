@@ -41,7 +41,7 @@ public class GunVehicle : MonoBehaviour
         if (grenade != null)
         {
             Vector3 pos = transform.position + Vector3.up;
-            GameObject gr = Instantiate(grenade, pos, Quaternion.identity) as GameObject;
+            GameObject gr = Instantiate(grenade, pos, Quaternion.identity);
             Grenage grenage = gr.GetComponent<Grenage>();
             grenage.AI = vehicle.VehicleAI;
             grenage.gunVehicle = this;
@@ -70,7 +70,7 @@ public class GunVehicle : MonoBehaviour
 
     public void PopUpText(int damage, Vector3 pos)
     {
-        GameObject text = Instantiate(floatingText, pos, Quaternion.identity) as GameObject;
+        GameObject text = Instantiate(floatingText, pos, Quaternion.identity);
         text.GetComponent<FloatingText>().SetText(damage.ToString());
     }
 }
