@@ -38,7 +38,7 @@ public class VehicleControll : MonoBehaviour {
     private Vector3 slideSpeed;
     private Vector3 LastPosSpeed;
     private Vector3 posCoM;
-    private Vector3 startPosAi;
+    private Vector3 startPos;
     private Transform myTransform;
     private Rigidbody myRigidbody;
     private UIelement uIelement;
@@ -92,12 +92,12 @@ public class VehicleControll : MonoBehaviour {
         recoveryEnergy = 0;
         Strength = 0;
         maxStrength = 0;
-        startPosAi = transform.position;
+        startPos = transform.position;
         autoFireMashine = true;
         autoFireSniper = true;
         autoFireRocket = true;
         autoFireGrenade = true;
-        timerChangePlayer = Time.time + UnityEngine.Random.Range(30, 90);
+        timerChangePlayer = Time.time + Random.Range(30, 90);
         if (Camera.main.transform.root.GetComponent<UIelement>()) {
             uIelement = Camera.main.transform.root.GetComponent<UIelement>();
             playerCam = Camera.main.gameObject;
@@ -136,7 +136,7 @@ public class VehicleControll : MonoBehaviour {
                 if (uIelement == null) return;
                 vertInput = buttonGas.InputButton - buttonBreak.InputButton;
                 horInput = buttonRight.InputButton - buttonLeft.InputButton;
-                rocketBooster = buttonNitro.InputButton == 1 ? true : false;
+                rocketBooster = buttonNitro.InputButton == 1;
                 if (rocketBooster)
                     vertInput = 1;
             }
@@ -166,7 +166,7 @@ public class VehicleControll : MonoBehaviour {
         VehicleFly();
    
         if (!VehicleAI)
-            uIelement.textSpeed.text = UnityEngine.Mathf.Round(speed) + " km";
+            uIelement.textSpeed.text = Mathf.Round(speed) + " km";
 
         if (!audioEngine.isPlaying)
             audioEngine.Play();
@@ -220,9 +220,9 @@ public class VehicleControll : MonoBehaviour {
         Vector3 localVelocity = myTransform.InverseTransformDirection(slideSpeed);
 
         //для колес      
-        int AddTorque = VehicleAI ? 50 : 100;
+        int maxSpeedTorque = VehicleAI ? 50 : 100;
 
-        if (listWheel.Count > 0 && speed < AddTorque)
+        if (listWheel.Count > 0 && speed < maxSpeedTorque)
         {
             float TorquePower = torqueForce;
             int CountWheel = listWheel.Count;
@@ -273,7 +273,7 @@ public class VehicleControll : MonoBehaviour {
         if (VehicleAI)
             return;
 
-        if (myTransform.position.y > startPosAi.y && !ground && speed > 0)
+        if (myTransform.position.y > startPos.y && !ground && speed > 0)
         {
             timeFly += Time.deltaTime;
             if (timeFly > 3)
@@ -287,7 +287,7 @@ public class VehicleControll : MonoBehaviour {
                     uIelement.textRecordFly.text = "Fly: " + (int)timePref + "s | " + heightPref + "m";
                 }
 
-                heightFly = (int)(myTransform.position.y - startPosAi.y);
+                heightFly = (int)(myTransform.position.y - startPos.y);
                 uIelement.textFly.text = "Fly: " + (int)timeFly + "s | " + heightFly + "m";
 
                 if (timePref < timeFly || heightPref < heightFly)
@@ -321,11 +321,11 @@ public class VehicleControll : MonoBehaviour {
         if (targetForAi != null) {
             distToTarget = Vector3.Distance(myTransform.position, targetForAi.position);
             if (minDistanceAttack > 0 && distToTarget > minDistanceAttack) {
-                distToTarget = Vector3.Distance(myTransform.position, startPosAi);
+                distToTarget = Vector3.Distance(myTransform.position, startPos);
                 targetForAi = null;
             }
         } else {
-            distToTarget = Vector3.Distance(myTransform.position, startPosAi);
+            distToTarget = Vector3.Distance(myTransform.position, startPos);
         }
 
         if (listWepon.Count > 0 && !notEnergy && targetForAi != null) {
@@ -339,7 +339,7 @@ public class VehicleControll : MonoBehaviour {
 
             horInput = targetDir.x * vertInput * 2;
         } else if (distToTarget > 25 || listWepon.Count == 0 || notEnergy || targetForAi == null) {
-            Vector3 targetDir = myTransform.InverseTransformPoint(startPosAi.x, myTransform.position.y, startPosAi.z);
+            Vector3 targetDir = myTransform.InverseTransformPoint(startPos.x, myTransform.position.y, startPos.z);
             targetDir.Normalize();
             vertInput = 1;
             horInput = targetDir.x * vertInput * 2;
@@ -360,7 +360,7 @@ public class VehicleControll : MonoBehaviour {
 
     void ChangeTargetForAI() {
 
-        if (uIelement == null || listWepon.Count == 0 || destroyed || listWepon.Count == 0)
+        if (uIelement == null || listWepon.Count == 0 || destroyed)
             return;
 
         if (timerSearchTargetForAI <= Time.time) {
@@ -490,7 +490,7 @@ public class VehicleControll : MonoBehaviour {
 
         myRigidbody.mass = massVehicle;
         gunEnergyMax = gunEnergy;
-        Strength = (int)(Strength / 4);
+        Strength = Strength / 4;
         maxStrength = Strength;
         if(!VehicleAI)
             uIelement.textRecovery.text = recoveryEnergy+"/s";
@@ -577,7 +577,6 @@ public class VehicleControll : MonoBehaviour {
             }
 
             SaveLoadData.SaveLoadScr.SaveData(saveArr);
-            saveArr = null;
         }
     }
 
@@ -666,7 +665,7 @@ public class VehicleControll : MonoBehaviour {
 
     IEnumerator CheckNull() {
         yield return new WaitForSeconds(0.1f);
-        listBlock.RemoveAll(Transform => Transform == null);
+        listBlock.RemoveAll(block => block == null);
     }
 
     public void CenterOfMass() {
@@ -676,7 +675,7 @@ public class VehicleControll : MonoBehaviour {
                 if (listBlock[i] != null)
                     center += listBlock[i].GetComponent<MeshRenderer>().bounds.center;
             }
-            posCoM = center / listBlock.FindAll(Transform => Transform != null).Count;
+            posCoM = center / listBlock.FindAll(block => block != null).Count;
             posCoM = new Vector3(posCoM.x, 0, posCoM.z);
         }
     }
