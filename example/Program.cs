@@ -28,7 +28,7 @@ public static class Program
     }
 }
 
-// One command a line (see DESIGN.md); each prints what changed on screen.
+// One command a line (see README.md); each prints what changed on screen.
 public static class Commands
 {
     static GameObject pressed;

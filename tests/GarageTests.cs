@@ -31,7 +31,7 @@ public class GarageTests : GameTest
         Run("wait 0.6");
     }
 
-    // Job 1: part tabs.
+    // Part tabs.
     [Fact]
     public void TabShowsOnlyItsType()
     {
@@ -46,7 +46,7 @@ public class GarageTests : GameTest
         Assert.Equal(320, Get<RectTransform>("PanelBlockList").sizeDelta.x);
     }
 
-    // Job 2: choosing a part; slip: a drag started at y = 100, above the 10% band.
+    // Choosing a part; a drag started at y = 100, above the 10% band.
     [Fact]
     public void ChoosingShowsInfoAndBuyPanel()
     {
@@ -68,7 +68,7 @@ public class GarageTests : GameTest
         Run("up");
     }
 
-    // Job 3: buying and the not-enough-money error.
+    // Buying and the not-enough-money error.
     [Fact]
     public void BuyingAndNoMoney()
     {
@@ -86,7 +86,7 @@ public class GarageTests : GameTest
         Assert.Equal((40, 1), (Pref("money"), Pref("Block")));
     }
 
-    // Job 4: selling.
+    // Selling.
     [Fact]
     public void SellingHalfPriceUntilEmpty()
     {
@@ -104,7 +104,7 @@ public class GarageTests : GameTest
         Assert.Equal((950, 0), (Pref("money"), Pref("Block")));
     }
 
-    // Job 5: dragging onto the nearest free point, rotating, confirming.
+    // Dragging onto the nearest free point, rotating, confirming.
     [Fact]
     public void DragRotateConfirm()
     {
@@ -131,7 +131,7 @@ public class GarageTests : GameTest
         Assert.True(Vc.listBlock[2].position == new Vector3(0, 0.5f, 0));
     }
 
-    // Job 5: collision refusal, dropping in empty space, deleting the held part.
+    // Collision refusal, dropping in empty space, deleting the held part.
     [Fact]
     public void RefusedDroppedAndDeletedParts()
     {
@@ -150,7 +150,7 @@ public class GarageTests : GameTest
         Assert.Equal((2, 2, 2), (Vc.listBlock.Count, Pref("Block"), Object.FindObjectsOfType<ConnectionPoint>().Length));
     }
 
-    // Job 6: picking up a placed part to move or delete it.
+    // Picking up a placed part to move or delete it.
     [Fact]
     public void PickUpMoveAndDelete()
     {
@@ -173,7 +173,7 @@ public class GarageTests : GameTest
         Assert.Single(JsonUtility.FromJson<SaveArrVehicle>(PlayerPrefs.GetString("saveVehicle0")).nameBlock);
     }
 
-    // Job 7: the part limit and buying more space.
+    // The part limit and buying more space.
     [Fact]
     public void PartLimitAndMoreSpace()
     {
@@ -197,7 +197,7 @@ public class GarageTests : GameTest
         Assert.Equal((150, 11), (Pref("money"), Pref("spaceBlock")));
     }
 
-    // Job 8: the vehicle's stats and the counter colours.
+    // The vehicle's stats and the counter colours.
     [Fact]
     public void StatsAndCounterColours()
     {
@@ -211,7 +211,7 @@ public class GarageTests : GameTest
         }
     }
 
-    // Job 9: saving and loading the vehicle with the garage screenshot.
+    // Saving and loading the vehicle with the garage screenshot.
     [Fact]
     public void SaveLoadWithScreenshot()
     {
@@ -242,7 +242,7 @@ public class GarageTests : GameTest
         Assert.Equal(2, Vc.listBlock.Count);
     }
 
-    // Job 10: buying and switching garage slots.
+    // Buying and switching garage slots.
     [Fact]
     public void GarageSlots()
     {
@@ -262,7 +262,7 @@ public class GarageTests : GameTest
         Assert.Equal((0, "Block"), (Pref("changePlace"), Vc.listBlock[1].name));
     }
 
-    // Job 11: the connectivity check before a match and choosing map, derby or mirror.
+    // The connectivity check before a match and choosing map, derby or mirror.
     [Fact]
     public void ConnectivityCheckAndMatchChoice()
     {
@@ -289,7 +289,7 @@ public class GarageTests : GameTest
         }
     }
 
-    // Slip: a part whose stored count was negative.
+    // A part whose stored count was negative.
     [Fact]
     public void NegativeStoredCountShowsZero()
     {
